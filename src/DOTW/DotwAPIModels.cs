@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace DOTW
+namespace HotelSources
 {
     /// <summary>
     /// XmlRoot only takes effect when this type is the top object handed to XmlSerializer. When
