@@ -112,19 +112,24 @@ namespace HotelSources
                             {
                                 string ResponseXml = string.Empty;
                                 string RequestXml = string.Empty;
+                                var LstSearchRS = new List<string>();
                                 HotelSearchRS searchResponse = new HotelSearchRS();
                                 searchResponse.HotelStays = new List<HotelStay>();
                                 searchResponse.Filter = response.Filter;
                                 Parallel.ForEach(pSearchRequest.Request.HotelCity.DOTWCode.Split(','), (CityCode) =>
                                 {
                                     // Passing CityCode makes GetSearchRQ emit this single city
-                                    // instead of the whole comma-separated list.
-                                    string searchRQ = GetSearchRQ(CityCode);
+                                    // instead of the whole comma-separated list. Each thread
+                                    // keeps its own answer; the shared lists are locked.
+                                    string searchRQ = GetSearchRQ(CityCode), searchRS = string.Empty;
 
                                     if (GetSupplierRS(searchRQ, ref searchRS))
                                     {
-                                        RequestXml += searchRQ;
-                                        ResponseXml += searchRS;
+                                        lock (LstSearchRS)
+                                        {
+                                            RequestXml += searchRQ;
+                                            LstSearchRS.Add(searchRS);
+                                        }
                                     }
                                     else
                                     {
@@ -136,12 +141,18 @@ namespace HotelSources
                                         Audit.Add(traceid, EventType.Search.ToString(), "supplier interation failed", string.Empty, "DOTW", false, searchRQ, searchRS, SupplierCount, parseCount);
                                     }
                                 });
+                                // The city answers are parsed after the loop, on one thread, since
+                                // GetSearchRS changes the response lists, the meal filter and
+                                // ConversionRate. The cache keeps one <HotelRS> child per city,
+                                // the shape Search_Filter splits on.
+                                GetSearchRS(LstSearchRS, ref searchResponse, ref SupplierCount, ref parseCount);
+                                ResponseXml = "<HotelRS>" + String.Join(" ", LstSearchRS) + "</HotelRS>";
                                 if (searchResponse != null && searchResponse.HotelStays != null && searchResponse.HotelStays.Count > 0)
                                 {
                                     Audit.SaveXml("DOTW/Search/RQ_" + traceid, "<HotelRequests>" + RequestXml + "</HotelRequests>", "");
-                                    Audit.SaveXml("DOTW/Search/RS_" + traceid, "<HotelResults>" + ResponseXml + "</HotelResults>", "");
+                                    Audit.SaveXml("DOTW/Search/RS_" + traceid, ResponseXml, "");
                                     response.HotelStays = response.HotelStays.Concat(searchResponse.HotelStays.ToList()).ToList();
-                                    Audit.Add(traceid, EventType.Search.ToString(), "successfull supplier interation", string.Empty, "DOTW", true, "<HotelRequests>" + RequestXml + "</HotelRequests>", "<HotelResults>" + ResponseXml + "</HotelResults>", SupplierCount, parseCount);
+                                    Audit.Add(traceid, EventType.Search.ToString(), "successfull supplier interation", string.Empty, "DOTW", true, "<HotelRequests>" + RequestXml + "</HotelRequests>", ResponseXml, SupplierCount, parseCount);
                                 }
                             }
                             else
@@ -965,7 +976,7 @@ namespace HotelSources
                                         if (row["Description"] != DBNull.Value)
                                             roomDetails.HotelDescription = Convert.ToString(row["Description"]);
                                         if (row["CheckInTime"] != DBNull.Value) roomDetails.CheckInTime = Convert.ToString(row["CheckInTime"]);
-                                        if (row["CheckOutTime"] != DBNull.Value) roomDetails.CheckInTime = Convert.ToString(row["CheckOutTime"]);
+                                        if (row["CheckOutTime"] != DBNull.Value) roomDetails.CheckOutTime = Convert.ToString(row["CheckOutTime"]);
                                         if (row["HotelPicture"] != DBNull.Value)
                                         {
                                             roomDetails.Images = new HotelBookingEngine.Image[1];
@@ -2017,7 +2028,7 @@ namespace HotelSources
             hotelBookingRQ.Append("<fromDate>" + BookRequest.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>" + "");
             hotelBookingRQ.Append("<toDate>" + BookRequest.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>" + "");
             hotelBookingRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>" + "");
-            hotelBookingRQ.Append("<productId>" + SecurityElement.Escape(BookRequest.Accommodation.RoomTypeCode.Split('^')[0].Split('|')[BookRequest.Accommodation.RoomTypeCode.Split('^')[0].Split('|').Length - 3]) + "</productId>");
+            hotelBookingRQ.Append("<productId>" + SecurityElement.Escape(BookRequest.Accommodation.RoomTypeCode.Split('|')[BookRequest.Accommodation.RoomTypeCode.Split('|').Length - 3]) + "</productId>");
             int index = 0;
             string extraInfo = string.Empty;
             hotelBookingRQ.Append("<rooms no='" + BookRequest.Rooms.Count() + "'>");
