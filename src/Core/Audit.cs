@@ -26,7 +26,7 @@ namespace Core
     {
         private static readonly object FileLock = new object();
 
-        public static string LogsFolder
+        private static string LogsFolder
         {
             get { return Path.Combine(AppContext.BaseDirectory, "Logs"); }
         }

@@ -91,7 +91,7 @@ namespace HotelSources
             {
                 if (getCredentials(pSearchRequest.AgentSupplierMapping))
                 {
-                    string request, searchRS = string.Empty;
+                    string request;
                     int parseCount = 0, SupplierCount = 0;
                     
                     _searchRequest = pSearchRequest;
