@@ -95,7 +95,8 @@ namespace BackEnd.Tests
         [Fact]
         public void PriceGivesRoomTypesWithTheirCancellationPolicies()
         {
-            HotelRoomRS rooms = Price(SearchRQ(NewTrace()));
+            string trace = NewTrace();
+            HotelRoomRS rooms = Price(SearchRQ(trace));
 
             Assert.Equal("Kensington Park Hotel", rooms.HotelName);
             Assert.Equal(5, rooms.RoomTypes.Length);
@@ -113,6 +114,14 @@ namespace BackEnd.Tests
             Assert.Equal("Non Refundable", nonRefundable.CnxPolicy);
             penalty = Assert.Single(nonRefundable.CancelPolicies.CancelPenalties);
             Assert.Equal((DateTime.Today, 120m * Nights), (penalty.Start, penalty.AmountPercent.Amount));
+            // The agent's mapped credentials are the ones sent.
+            Assert.Contains("<username>user</username>", Audit.FetchHotelXml("DOTW/Rooms/RQ_" + trace, ""));
+
+            // 30003's half board lists no free rule and its 110 rate no board text; both are priced.
+            RoomsType[] heathrow = Price(SearchRQ(NewTrace()), "1003|30003").RoomTypes;
+            Assert.Equal(4, heathrow.Length);
+            Assert.Equal("Free CXL until " + CheckIn.AddDays(-3 - Deadline).ToString("dd/MM/yyyy"), heathrow.Single(r => r.BoardBasis == "Half Board").CnxPolicy);
+            Assert.Equal("", heathrow.Single(r => r.TotalPrice == 110m * Nights).BoardBasis);
         }
 
         [Fact]
@@ -124,6 +133,15 @@ namespace BackEnd.Tests
 
             Assert.Equal("Success", rates.Status);
             Assert.Equal("240.00", rates.TotalAmount);
+
+            // In another currency the penalties are converted like the total.
+            trace = NewTrace();
+            CheckRatesRQ euros = BookRQ(trace, PricedCode(trace));
+            euros.GeneralInfo.RequestedCurrency = "EUR";
+            euros.CurrencyConversion = SearchRQ(trace).CurrencyConversion;
+            rates = Read<CheckRatesRS>(hotel.CheckRates(euros));
+            Assert.Equal("300.00", rates.TotalAmount);
+            Assert.All(rates.CancelPolicies.CancelPenalties, p => Assert.Equal(300m, p.AmountPercent.Amount));
         }
 
         [Fact]

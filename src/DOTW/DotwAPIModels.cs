@@ -148,7 +148,7 @@ namespace HotelSources
         [XmlAttribute(AttributeName = "count")]
         public string Count { get; set; }
         [XmlElement(ElementName = "includedMeal")]
-        public IncludedMeal IncludedMeal { get; set; }
+        public List<IncludedMeal> IncludedMeal { get; set; }
     }
 
     [XmlRoot(ElementName = "date")]
@@ -178,7 +178,7 @@ namespace HotelSources
     public class Dates
     {
         [XmlElement(ElementName = "date")]
-        public Date Date { get; set; }
+        public List<Date> Date { get; set; }
         [XmlAttribute(AttributeName = "count")]
         public string Count { get; set; }
     }

@@ -57,7 +57,7 @@ namespace HotelSources
 
         /// <summary>
         /// These credential fields are static, so all instances share them. getCredentials
-        /// overwrites them by ref, and several request builders assign them again before building.
+        /// overwrites them by ref with the agent's mapped credentials, which every request sends.
         /// </summary>
         public static string _userName = "DOTW_USERNAME";
         public static string _password = "DOTW_PASSWORD";
@@ -328,12 +328,6 @@ namespace HotelSources
             if (!string.IsNullOrEmpty(searchReqObj.HotelCity.DOTWHC))
                 arrRateBasisID = searchReqObj.HotelCity.DOTWHC.Trim().TrimStart(',').TrimEnd(',');
 
-            // The static credential fields are reassigned here, replacing whatever getCredentials
-            // placed in them, before the request is built from them.
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             // The password is sent as the lowercase hexadecimal MD5 digest of its UTF-8 bytes: 16
             // bytes rendered as 32 hex characters with the dashes removed.
@@ -423,9 +417,8 @@ namespace HotelSources
         }
         /// <summary>
         /// Builds a searchhotels request for the hotel ids currently held in DOTWHC, used for one
-        /// batch of the single-city search. It emits no &lt;city&gt; filter and does not reassign
-        /// the credential fields; it uses whatever values they hold at call time. Apart from that,
-        /// the body matches GetSearchRQ.
+        /// batch of the single-city search. It emits no &lt;city&gt; filter; apart from that, the
+        /// body matches GetSearchRQ.
         /// </summary>
         private string GetSearchRQV2()
         {
@@ -727,7 +720,7 @@ namespace HotelSources
                                                     // The first rule's fromDate is used when present,
                                                     // then its toDate, and the current time when the
                                                     // rule has neither.
-                                                    if (boardcancelpolicy[0]["fromDate"] != null && boardcancelpolicy[0]["toDate"] != null)
+                                                    if (boardcancelpolicy[0]["fromDate"] != null)
                                                         Cancelpolicy[i] = Convert.ToDateTime(boardcancelpolicy[0]["fromDate"] != null ? boardcancelpolicy[0]["fromDate"].InnerText : DateTime.Now.ToString());
                                                     else if (boardcancelpolicy[0]["fromDate"] == null && boardcancelpolicy[0]["toDate"] != null)
                                                         Cancelpolicy[i] = Convert.ToDateTime(boardcancelpolicy[0]["toDate"] != null ? boardcancelpolicy[0]["toDate"].InnerText : DateTime.Now.ToString());
@@ -835,10 +828,6 @@ namespace HotelSources
         /// <returns></returns>
         private string GetPriceRQ(string HotelId)
         {
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             using (MD5 md5Hash = MD5.Create())
             {
@@ -1356,6 +1345,7 @@ namespace HotelSources
                     if (_searchRequest.Request.Rooms.Count() >= 1)
                     {
                         var LstRooms = roomtype.RoomType.Split('^').ToList();
+                        roomtype.BoardBasis = roomtype.BoardBasis ?? string.Empty;
                         var LstMeal = roomtype.BoardBasis.Split(',').ToList();
                         
                         if (LstMeal.All(x => x.Contains(roomtype.BoardBasis.Split(',')[0])))
@@ -1473,10 +1463,9 @@ namespace HotelSources
                     }
                     else
                     {
-                        // The free-cancellation date is the end of the first zero-amount window.
-                        // Without any such window, Dates[0] throws and the catch returns the
-                        // combinations built so far.
-                        var Dates = cancelClass.Where(o => o.Amount == 0).Select(o => o.End).Distinct().ToList();
+                        // The free-cancellation date is the end of the first zero-amount window,
+                        // or, when the rules list none, the start of the first charged window.
+                        var Dates = cancelClass.Where(o => o.Amount == 0).Select(o => o.End).DefaultIfEmpty(cancelClass.Min(o => o.Start)).Distinct().ToList();
                         LastCancel = Dates[0];
                         // LastCancel adds the prepayment deadline back, giving the supplier-side
                         // date that is encoded into the code below.
@@ -1521,8 +1510,9 @@ namespace HotelSources
                     #endregion
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Audit.Add(traceid, EventType.Room.ToString(), ex.Message, ex.ToString(), "DOTW", false);
             }
             return Roomtypes;
         }
@@ -1612,10 +1602,6 @@ namespace HotelSources
         /// <returns></returns>
         private string CheckRatesRQ(CheckRatesRQ CheckRequest)
         {
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             using (MD5 md5Hash = MD5.Create())
             {
@@ -1818,9 +1804,9 @@ namespace HotelSources
                                 else
                                     CancelPolicy.getDefaultCancelPolicy(ref CancelPolicies, CheckRatesRequest.StayDateRange.End);
 
-                                // Every penalty amount is replaced by the unconverted GBP running
-                                // total.
-                                CancelPolicies.CancelPenalties.ToList().Where(x => x.AmountPercent != null).ToList().ForEach(x => x.AmountPercent.Amount = Convert.ToDecimal(total));
+                                // Every penalty amount is replaced by the GBP running total,
+                                // converted like TotalAmount.
+                                CancelPolicies.CancelPenalties.ToList().Where(x => x.AmountPercent != null).ToList().ForEach(x => x.AmountPercent.Amount = Math.Round(total * ConversionRate, 2));
                                 // Each product replaces response.CancelPolicies, so the last
                                 // product's policy is the one returned.
                                 response.CancelPolicies = CancelPolicies;
@@ -1853,10 +1839,6 @@ namespace HotelSources
         /// <returns></returns>
         private string BookingItineraryRQ(CheckRatesRQ CheckRequest)
         {
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             using (MD5 md5Hash = MD5.Create())
             {
@@ -1891,10 +1873,6 @@ namespace HotelSources
         /// <returns></returns>
         private string BookingConfirm(HotelBookingEngine.HotelBookRQ BookRequest)
         {
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             using (MD5 md5Hash = MD5.Create())
             {
@@ -2005,10 +1983,6 @@ namespace HotelSources
         /// <returns></returns>
         private string GetBookingRQ(HotelBookingEngine.HotelBookRQ BookRequest)
         {
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             using (MD5 md5Hash = MD5.Create())
             {
@@ -2271,10 +2245,6 @@ namespace HotelSources
         /// </summary>
         public string CancelRQ(HotelCancelRQRS CancelRequest)
         {
-            _userName = "DOTW_USERNAME";
-            _password = "DOTW_PASSWORD";
-            _ClientId = "DOTW_CLIENT_ID";
-
             string sha1Pass;
             #region request
             using (MD5 md5Hash = MD5.Create())

@@ -220,7 +220,7 @@ namespace DotwGateway
         /// <summary>
         /// A refundable rate is free until its free days before check-in, then costs one night
         /// until check-in, and the whole stay on no-show; a non-refundable rate costs the whole
-        /// stay at once.
+        /// stay at once. A rate with freeRule="unlisted" leaves its free period out of the rules.
         /// </summary>
         private static List<CancelRule> Rules(XElement rate, Stay stay)
         {
@@ -228,19 +228,23 @@ namespace DotwGateway
             if (NonRefundable(rate))
                 return new List<CancelRule> { new CancelRule { Charge = total } };
             DateTime freeUntil = stay.From.AddDays(-(int)rate.Attribute("freeDays"));
-            return new List<CancelRule>
+            List<CancelRule> rules = new List<CancelRule>
             {
                 new CancelRule { To = freeUntil, Charge = 0 },
                 new CancelRule { From = freeUntil, To = stay.From, Charge = night },
                 new CancelRule { NoShow = true, Charge = total }
             };
+            if ((string)rate.Attribute("freeRule") == "unlisted")
+                rules.RemoveAt(0);
+            return rules;
         }
 
         private static decimal ChargeToday(List<CancelRule> rules)
         {
             DateTime now = DateTime.Now;
-            CancelRule rule = rules.FirstOrDefault(r => !r.NoShow && (r.From ?? DateTime.MinValue) <= now && now < (r.To ?? DateTime.MaxValue));
-            return (rule ?? rules.Last()).Charge;
+            // Before the first listed rule starts, cancelling is free.
+            CancelRule rule = rules.FirstOrDefault(r => !r.NoShow && now < (r.To ?? DateTime.MaxValue));
+            return rule == null ? rules.Last().Charge : (rule.From ?? DateTime.MinValue) <= now ? rule.Charge : 0;
         }
 
         private static XElement CancellationRules(List<CancelRule> rules, bool formatted)
