@@ -91,7 +91,6 @@ namespace HotelSources
             {
                 if (getCredentials(pSearchRequest.AgentSupplierMapping))
                 {
-                    string request;
                     int parseCount = 0, SupplierCount = 0;
                     
                     _searchRequest = pSearchRequest;
@@ -180,7 +179,7 @@ namespace HotelSources
                                         if (!string.IsNullOrEmpty(_searchRequest.Request.HotelCity.DOTWHC))
                                         {
                                             hotelIds = hotelIds != null ? hotelIds : new List<string>();
-                                            hotelIds.Add(_searchRequest.Request.HotelCity.DOTWHC.ToString());
+                                            hotelIds.Add(_searchRequest.Request.HotelCity.DOTWHC);
                                         }
                                     }
                                     
@@ -219,8 +218,8 @@ namespace HotelSources
                                     var tasksArray = tasks.Cast<Task<string>>().ToArray();
                                     // Waits at most 7 seconds for all batches. Tasks still running
                                     // are neither cancelled nor awaited; their results are dropped
-                                    // by the status check below. The returned flag is not used.
-                                    var allDone = Task.WaitAll(tasksArray, TimeSpan.FromSeconds(7));
+                                    // by the status check below.
+                                    Task.WaitAll(tasksArray, TimeSpan.FromSeconds(7));
 
                                     var LstSearchRS = new List<string>();
                                     foreach (var task in tasksArray)
@@ -250,7 +249,7 @@ namespace HotelSources
                                     // child of <HotelRS>. Search_Filter splits the file on exactly
                                     // this shape, so the wrapper name and the one-child-per-batch
                                     // layout must stay in step with it.
-                                    Audit.SaveXml("DOTW/Search/RS_" + traceid, "<HotelRS>" + String.Join(" ", LstSearchRS.ToList()) + "</HotelRS>", "");
+                                    Audit.SaveXml("DOTW/Search/RS_" + traceid, "<HotelRS>" + String.Join(" ", LstSearchRS) + "</HotelRS>", "");
                                     #endregion
                                     tasks.Clear();
 
@@ -347,11 +346,11 @@ namespace HotelSources
             hotelRQ.Append("<product>hotel</product>");
             hotelRQ.Append("<request command=\"searchhotels\">");
             hotelRQ.Append("<bookingDetails>");
-            hotelRQ.Append("<fromDate>" + _searchRequest.Request.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>" + "");
-            hotelRQ.Append("<toDate>" + _searchRequest.Request.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>" + "");
+            hotelRQ.Append("<fromDate>" + _searchRequest.Request.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>");
+            hotelRQ.Append("<toDate>" + _searchRequest.Request.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>");
             // The request always asks for GBP prices. Every parser therefore treats supplier
             // amounts as pounds and applies ConversionRate afterwards.
-            hotelRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>" + "");
+            hotelRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>");
             // The room count and the zero-based runno values must agree. GetRoomCombination later
             // pairs rates with requested rooms by matching runno "0" through "3".
             hotelRQ.Append("<rooms no=\"" + (_searchRequest.Request.Rooms).Count().ToString() + "\">");
@@ -444,9 +443,9 @@ namespace HotelSources
             hotelRQ.Append("<product>hotel</product>");
             hotelRQ.Append("<request command=\"searchhotels\">");
             hotelRQ.Append("<bookingDetails>");
-            hotelRQ.Append("<fromDate>" + _searchRequest.Request.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>" + "");
-            hotelRQ.Append("<toDate>" + _searchRequest.Request.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>" + "");
-            hotelRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>" + "");
+            hotelRQ.Append("<fromDate>" + _searchRequest.Request.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>");
+            hotelRQ.Append("<toDate>" + _searchRequest.Request.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>");
+            hotelRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>");
             hotelRQ.Append("<rooms no=\"" + (_searchRequest.Request.Rooms).Count().ToString() + "\">");
             int index = 0;
             foreach (RoomStayCandidatesType RoomStay in _searchRequest.Request.Rooms)
@@ -508,7 +507,6 @@ namespace HotelSources
                 #region Serializing Request and Response 
                 foreach (var SearchRS in LstSearchRS)
                 {
-                    string pSearchRS = SearchRS;
                     #region dt hotel from static map 
                     // City static data is loaded once and cached on the request, so later batches
                     // and filtered re-parses reuse it.
@@ -576,7 +574,7 @@ namespace HotelSources
                     #endregion
 
                     XmlDocument searchResponseRS = new XmlDocument();
-                    searchResponseRS.LoadXml(pSearchRS);
+                    searchResponseRS.LoadXml(SearchRS);
                     // A response with no hotels element is skipped without logging, and the counts
                     // stay unchanged.
                     var hotelListNode = searchResponseRS.SelectSingleNode("//result/hotels");
@@ -617,7 +615,7 @@ namespace HotelSources
                             // a code like "<static id>|<supplier id>|<meals>". Price reads segment
                             // 1 as the supplier product id, and GetRoomRS reads segment 2 as its
                             // meal filter.
-                            hotelStay.BasicPropertyInfo.HotelCode = hotelStay.BasicPropertyInfo.HotelCode + (!string.IsNullOrEmpty(_searchRequest.Request.MealType) ? "|" + _searchRequest.Request.MealType.ToString() : "");
+                            hotelStay.BasicPropertyInfo.HotelCode = hotelStay.BasicPropertyInfo.HotelCode + (!string.IsNullOrEmpty(_searchRequest.Request.MealType) ? "|" + _searchRequest.Request.MealType : "");
 
                             if (string.IsNullOrEmpty(hotelStay.BasicPropertyInfo.HotelName))
                             {
@@ -725,7 +723,7 @@ namespace HotelSources
                                                     else if (boardcancelpolicy[0]["fromDate"] == null && boardcancelpolicy[0]["toDate"] != null)
                                                         Cancelpolicy[i] = Convert.ToDateTime(boardcancelpolicy[0]["toDate"] != null ? boardcancelpolicy[0]["toDate"].InnerText : DateTime.Now.ToString());
                                                     else
-                                                        Cancelpolicy[i] = Convert.ToDateTime(DateTime.Now);
+                                                        Cancelpolicy[i] = DateTime.Now;
                                                 }
                                             }
                                         }
@@ -845,9 +843,9 @@ namespace HotelSources
             hotelPriceRQ.Append("<product>hotel</product>");
             hotelPriceRQ.Append("<request command='getrooms'>");
             hotelPriceRQ.Append("<bookingDetails>");
-            hotelPriceRQ.Append("<fromDate>" + _searchRequest.Request.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>" + "");
-            hotelPriceRQ.Append("<toDate>" + _searchRequest.Request.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>" + "");
-            hotelPriceRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>" + "");
+            hotelPriceRQ.Append("<fromDate>" + _searchRequest.Request.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>");
+            hotelPriceRQ.Append("<toDate>" + _searchRequest.Request.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>");
+            hotelPriceRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>");
             hotelPriceRQ.Append("<rooms no=\"" + (_searchRequest.Request.Rooms).Count().ToString() + "\">");
             int index = 0;
             foreach (RoomStayCandidatesType RoomStay in _searchRequest.Request.Rooms)
@@ -873,7 +871,7 @@ namespace HotelSources
             hotelPriceRQ.Append("</rooms>");
             // Segment 1 is the supplier hotel id; a HotelId without a "|" makes this indexer
             // throw.
-            hotelPriceRQ.Append("<productId>" + SecurityElement.Escape(HotelId.Split('|')[1].ToString()) + "</productId>");
+            hotelPriceRQ.Append("<productId>" + SecurityElement.Escape(HotelId.Split('|')[1]) + "</productId>");
             hotelPriceRQ.Append("</bookingDetails>");
             hotelPriceRQ.Append("</request>");
             hotelPriceRQ.Append("</customer>");
@@ -899,13 +897,9 @@ namespace HotelSources
                     meal = !string.IsNullOrEmpty(hotelId.Split('|')[2]) ? hotelId.Split('|')[2] : "";
                 }
                 string OtherAmenities = string.Empty;
-                string mealtype = string.Empty;
                 HotelRoomRS roomDetails = new HotelRoomRS();
-                List<RoomsType> _lstRooms = new List<RoomsType>();
-                List<RoomsType> lstRooms = new List<RoomsType>();
                 XmlDocument searchResponse = new XmlDocument();
                 searchResponse.LoadXml(pPriceRS);
-                HotelBookingEngine.Image imageObj = new HotelBookingEngine.Image();
                 roomDetails.EchoToken = _searchRequest.EchoToken;
                 roomDetails.TransactionIdentifier = traceid;
                 roomDetails.TimeStamp = DateTime.Now;
@@ -913,7 +907,6 @@ namespace HotelSources
                 Request searchReqObj = _searchRequest.Request;
                 XmlNode hotelNode = searchResponse.SelectSingleNode("result/hotel");
                 BasicAmenity HotelAmenities = new BasicAmenity();
-                string scriptAmenity = string.Empty;
                 if (hotelNode != null)
                 {
                     // The conversion rate must be set before GetRoomCombination, which applies it
@@ -925,7 +918,6 @@ namespace HotelSources
                     {
                         if (hotel.Attributes["id"].InnerText == arrHotelId[1])
                         {
-                            var basicPropertyInfoType = new BasicPropertyInfoType();
                             if (hotel.InnerText != null && hotel.Attributes["id"] != null)
                                 roomDetails.HotelCode = hotel.Attributes["id"].InnerText;
 
@@ -992,7 +984,7 @@ namespace HotelSources
                             roomDetails.CountryCode = _searchRequest.Request.HotelCity.CountryCode;
                             // Room combinations are built for the requested supplier hotel id,
                             // with the meal filter taken from hotelId.
-                            roomDetails.RoomTypes = GetRoomCombination(hotel, arrHotelId[1].ToString(), ref HotelAmenities, ref OtherAmenities, meal, roomDetails.SourceId).ToArray();
+                            roomDetails.RoomTypes = GetRoomCombination(hotel, arrHotelId[1], ref HotelAmenities, ref OtherAmenities, meal, roomDetails.SourceId).ToArray();
                             responseSerResult = Core.Common.Serialize(roomDetails);
                         }
                     }
@@ -1037,7 +1029,7 @@ namespace HotelSources
                         ConversionRate = _searchRequest.CurrencyConversion.Where(x => x.FromCurrency == "GBP").FirstOrDefault().CurrentConversionFactor;
                     foreach (XmlNode hotel in searchResponse.SelectNodes("result/hotel"))
                     {
-                        string requestedHotelCode = pSearchRequest.Request.HotelCity.DOTWHC.ToString().TrimStart(',').TrimEnd(',');
+                        string requestedHotelCode = pSearchRequest.Request.HotelCity.DOTWHC.TrimStart(',').TrimEnd(',');
                         if (hotel.Attributes["id"].InnerText == requestedHotelCode)
                         {
                             roomDetails.RoomTypes = GetRoomCombination(hotel, requestedHotelCode, ref HotelAmenities, ref OtherAmenities, meal, roomDetails.SourceId).ToArray();
@@ -1137,8 +1129,7 @@ namespace HotelSources
                 }
                 #endregion
                 #region Sorting Room Together
-                Request rooms = _searchRequest.Request;
-                var TotalRooms = rooms.Rooms;
+                var TotalRooms = _searchRequest.Request.Rooms;
                 // Sorting by total puts the cheapest rates, and so the cheapest combinations,
                 // first.
                 HotelRooms = HotelRooms.AsEnumerable()
@@ -1150,7 +1141,7 @@ namespace HotelSources
                     // Each requested room keeps the rates whose adult and child counts match its
                     // own. GuestCounts[0] is read as adults and GuestCounts[1], if present, as
                     // children.
-                    List<RateBasis> row = HotelRooms.ToList().AsEnumerable()
+                    List<RateBasis> row = HotelRooms
                                              .OrderBy(o => Convert.ToDecimal(o.Total.Formatted))
                                              .ToList().Where(y => Convert.ToInt32(y.Adults) == Convert.ToInt32(RoomStay.GuestCounts[0].Count) && Convert.ToInt32(y.Children) == Convert.ToInt32(RoomStay.GuestCounts.Length == 2 ? RoomStay.GuestCounts[1].Count : "0")).ToList();
                     SeparateRoomList.Add(row);
@@ -1161,7 +1152,7 @@ namespace HotelSources
                 if (TotalRooms.Length == 1)
                 {
                     SeparateRoomList = (
-                                    from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0").AsEnumerable()
+                                    from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0")
                                     select new List<RateBasis>
                                     {
                                         dt1
@@ -1171,7 +1162,7 @@ namespace HotelSources
                 if (TotalRooms.Length == 2)
                 {
                     SeparateRoomList = (
-                    from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0").AsEnumerable()
+                    from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0")
                     from dt2 in SeparateRoomList[1].Where(x => x.Runno == "1")
                     select new List<RateBasis>
                     {
@@ -1183,7 +1174,7 @@ namespace HotelSources
                 if (TotalRooms.Length == 3)
                 {
                     SeparateRoomList = (
-                                        from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0").AsEnumerable()
+                                        from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0")
                                         from dt2 in SeparateRoomList[1].Where(x => x.Runno == "1")
                                         from dt3 in SeparateRoomList[2].Where(x => x.Runno == "2")
                                         select new List<RateBasis>
@@ -1199,7 +1190,7 @@ namespace HotelSources
                 if (TotalRooms.Length == 4)
                 {
                     var SeparateRoomListMax = (
-                    from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0").AsEnumerable()
+                    from dt1 in SeparateRoomList[0].Where(x => x.Runno == "0")
                     from dt2 in SeparateRoomList[1].Where(x => x.Runno == "1")
                     from dt3 in SeparateRoomList[2].Where(x => x.Runno == "2")
                     from dt4 in SeparateRoomList[3].Where(x => x.Runno == "3")
@@ -1276,7 +1267,7 @@ namespace HotelSources
                         // with a converted amount.
                         foreach (Rule cancelrule in Rooms.CancellationRules.Rule)
                         {
-                            if (cancelrule.NoShowPolicy != null && cancelrule.NoShowPolicy.ToString().ToLower() == "true")
+                            if (cancelrule.NoShowPolicy != null && cancelrule.NoShowPolicy.ToLower() == "true")
                             {
                             }
                             else
@@ -1307,10 +1298,10 @@ namespace HotelSources
                                 // fromDate on the 20th, a deadline of 2 days and today the 10th
                                 // give a start on the 18th; with today the 19th, the start is the
                                 // 19th.
-                                cancelpolicy.Start = cancelrule.FromDate == null ? DateTime.Now.Date : ((System.Convert.ToDateTime(cancelrule.FromDate).AddDays(-_searchRequest.Agent.PrePaymentDeadline) > DateTime.Now.Date) ? Convert.ToDateTime(cancelrule.FromDate).AddDays(-_searchRequest.Agent.PrePaymentDeadline) : DateTime.Now.Date);
+                                cancelpolicy.Start = cancelrule.FromDate == null ? DateTime.Now.Date : ((Convert.ToDateTime(cancelrule.FromDate).AddDays(-_searchRequest.Agent.PrePaymentDeadline) > DateTime.Now.Date) ? Convert.ToDateTime(cancelrule.FromDate).AddDays(-_searchRequest.Agent.PrePaymentDeadline) : DateTime.Now.Date);
                                 // The end is the supplier's toDate, or check-in when the rule has
                                 // none, moved earlier by the same deadline.
-                                cancelpolicy.End = cancelrule.ToDate != null ? Convert.ToDateTime(cancelrule.ToDate).AddDays(-_searchRequest.Agent.PrePaymentDeadline) : Convert.ToDateTime(_searchRequest.Request.StayDateRange.Start).AddDays(-_searchRequest.Agent.PrePaymentDeadline);
+                                cancelpolicy.End = cancelrule.ToDate != null ? Convert.ToDateTime(cancelrule.ToDate).AddDays(-_searchRequest.Agent.PrePaymentDeadline) : _searchRequest.Request.StayDateRange.Start.AddDays(-_searchRequest.Agent.PrePaymentDeadline);
                                 // A window that starts and ends on the same day gets one extra
                                 // day, unless it ends today.
                                 if (cancelpolicy.End != DateTime.Now.Date && cancelpolicy.End.ToString("dd/MM/yyyy") == cancelpolicy.Start.ToString("dd/MM/yyyy"))
@@ -1376,7 +1367,7 @@ namespace HotelSources
                         // A candidate is kept only when every room has a window covering it, and
                         // its amount is the sum over those rooms. Example: two rooms charging
                         // 50.00 and 60.00 over the same dates give one window of 110.00.
-                        var resultCancellation = cancelClass.Where(o => o.Start.Date <= Convert.ToDateTime(DateList[i].ToString().Split('_')[0]).Date && o.End.Date >= Convert.ToDateTime(DateList[i].ToString().Split('_')[1]).Date).ToList();
+                        var resultCancellation = cancelClass.Where(o => o.Start.Date <= Convert.ToDateTime(DateList[i].Split('_')[0]).Date && o.End.Date >= Convert.ToDateTime(DateList[i].Split('_')[1]).Date).ToList();
 
                         if (TotalRooms.Length == resultCancellation.Count)
                         {
@@ -1386,10 +1377,10 @@ namespace HotelSources
                             amountpercent.BasisType = AmountPercentTypeBasisType.FlatValue;
                             cancelpolicydetails.AmountPercent = amountpercent;
 
-                            cancelpolicydetails.Start = Convert.ToDateTime(DateList[i].ToString().Split('_')[0]).Date;
+                            cancelpolicydetails.Start = Convert.ToDateTime(DateList[i].Split('_')[0]).Date;
                             // The end moves one day earlier unless it equals check-in minus the
                             // deadline, so that consecutive windows do not share a day.
-                            cancelpolicydetails.End = Convert.ToDateTime(_searchRequest.Request.StayDateRange.Start).AddDays(-_searchRequest.Agent.PrePaymentDeadline) == Convert.ToDateTime(DateList[i].ToString().Split('_')[1]).Date ? Convert.ToDateTime(DateList[i].ToString().Split('_')[1]).Date : Convert.ToDateTime(DateList[i].ToString().Split('_')[1]).Date.AddDays(-1);
+                            cancelpolicydetails.End = _searchRequest.Request.StayDateRange.Start.AddDays(-_searchRequest.Agent.PrePaymentDeadline) == Convert.ToDateTime(DateList[i].Split('_')[1]).Date ? Convert.ToDateTime(DateList[i].Split('_')[1]).Date : Convert.ToDateTime(DateList[i].Split('_')[1]).Date.AddDays(-1);
                             if (cancelpolicydetails.End != DateTime.Now.Date && cancelpolicydetails.End.ToString("dd/MM/yyyy") == cancelpolicydetails.Start.ToString("dd/MM/yyyy"))
                             {
                                 cancelpolicydetails.End = cancelpolicydetails.End.AddDays(1);
@@ -1417,8 +1408,8 @@ namespace HotelSources
                                 if (cancelPolicylatest[i].End.AddDays(1) <= cancelPolicylatest[i + 1].Start)
                                 {
                                     var cancelPolicylatest1 = new CancelPenaltyType();
-                                    cancelPolicylatest1.Start = Convert.ToDateTime(cancelPolicylatest[i].End).Date.AddDays(1);
-                                    cancelPolicylatest1.End = Convert.ToDateTime(cancelPolicylatest[i + 1].Start).Date.AddDays(-1);
+                                    cancelPolicylatest1.Start = cancelPolicylatest[i].End.Date.AddDays(1);
+                                    cancelPolicylatest1.End = cancelPolicylatest[i + 1].Start.Date.AddDays(-1);
                                     var amountpercentnew = new AmountPercentType();
                                     amountpercentnew.Amount = cancelPolicylatest[i + 1].AmountPercent.Amount;
                                     amountpercentnew.BasisType = AmountPercentTypeBasisType.FlatValue;
@@ -1469,7 +1460,7 @@ namespace HotelSources
                         LastCancel = Dates[0];
                         // LastCancel adds the prepayment deadline back, giving the supplier-side
                         // date that is encoded into the code below.
-                        LastCancel = LastCancel.AddDays((int)_searchRequest.Agent.PrePaymentDeadline).Date;
+                        LastCancel = LastCancel.AddDays(_searchRequest.Agent.PrePaymentDeadline).Date;
                         roomtype.CnxPolicy = "Free CXL until " + Dates[0].ToString("dd/MM/yyyy");
                     }
                         
@@ -1477,7 +1468,7 @@ namespace HotelSources
                     // from the end, the hotel id therefore sits at Length-3, which is where
                     // CheckRatesRQ and GetBookingRQ take the productId. The encoded info carries
                     // the GBP total, the rate currency and the cancel date.
-                    roomtype.RoomTypeCode = roomtype.RoomTypeCode + "|" + xmlresult.Id.ToString() + "|" + SourceId.ToString() + "|" + EncryptInfo(System.Convert.ToString(roomtype.TotalPrice), TotalRoomList[0].RateType.Currencyshort, LastCancel);
+                    roomtype.RoomTypeCode = roomtype.RoomTypeCode + "|" + xmlresult.Id.ToString() + "|" + SourceId.ToString() + "|" + EncryptInfo(Convert.ToString(roomtype.TotalPrice), TotalRoomList[0].RateType.Currencyshort, LastCancel);
                     // Conversion happens after encoding, so the code keeps the GBP amount while
                     // TotalPrice is shown in the requested currency.
                     roomtype.TotalPrice = Math.Round(roomtype.TotalPrice * ConversionRate, 2);
@@ -1498,7 +1489,7 @@ namespace HotelSources
                     // amount, whatever the merged amount was.
                     ab.ForEach(x =>
                     {
-                        x.AmountPercent.Amount = Convert.ToDecimal(roomtype.TotalPrice);
+                        x.AmountPercent.Amount = roomtype.TotalPrice;
                         x.AmountPercent.Percent = 0;
                         x.AmountPercent.BasisType = AmountPercentTypeBasisType.FlatValue;
                     });
@@ -1618,11 +1609,10 @@ namespace HotelSources
             checkRatesRQ.Append("<product>hotel</product>");
             checkRatesRQ.Append("<request command='savebooking'>");
             checkRatesRQ.Append("<bookingDetails>");
-            checkRatesRQ.Append("<fromDate>" + CheckRequest.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>" + "");
-            checkRatesRQ.Append("<toDate>" + CheckRequest.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>" + "");
-            checkRatesRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>" + "");
+            checkRatesRQ.Append("<fromDate>" + CheckRequest.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>");
+            checkRatesRQ.Append("<toDate>" + CheckRequest.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>");
+            checkRatesRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>");
             checkRatesRQ.Append("<productId>" + SecurityElement.Escape(CheckRequest.Accommodation.RoomTypeCode.Split('|')[CheckRequest.Accommodation.RoomTypeCode.Split('|').Length - 3]) + "</productId>");
-            int index = 0;
             string extraInfo = string.Empty;
             checkRatesRQ.Append("<rooms no='" + CheckRequest.Rooms.Count() + "'>");
             for (int count = 0; count <= CheckRequest.Rooms.Length - 1; count++)
@@ -1718,7 +1708,6 @@ namespace HotelSources
                 checkRatesRQ.Append("</specialRequests>");
                 checkRatesRQ.Append("<beddingPreference>0</beddingPreference>");
                 checkRatesRQ.Append("</room>");
-                index++;
             }
 
             checkRatesRQ.Append("</rooms>");
@@ -1848,7 +1837,6 @@ namespace HotelSources
 
             XmlDocument hotelBookingRes = new XmlDocument();
             hotelBookingRes.LoadXml(Audit.FetchHotelXml("DOTW/Booking/CheckRates_RS_" + traceid, ""));
-            XmlNodeList productsNodes = hotelBookingRes.SelectNodes("result/returnedServiceCodes/returnedServiceCode");
             StringBuilder bookItinerary = new StringBuilder();
             bookItinerary.Append("<customer>");
             bookItinerary.Append("<username>" + _userName + "</username>");
@@ -1884,7 +1872,6 @@ namespace HotelSources
             hotelBookingRes.LoadXml(Audit.FetchHotelXml("DOTW/Booking/CheckRates_RS_" + traceid, ""));
             XmlDocument bookingRes = new XmlDocument();
             bookingRes.LoadXml(Audit.FetchHotelXml("DOTW/Booking/BookItinerary_RS_" + traceid, ""));
-            XmlNodeList productsNodes = hotelBookingRes.SelectNodes("result/returnedServiceCodes/returnedServiceCode");
             StringBuilder bookItinerary = new StringBuilder();
             bookItinerary.Append("<customer>");
             bookItinerary.Append("<username>" + _userName + "</username>");
@@ -1999,11 +1986,10 @@ namespace HotelSources
             hotelBookingRQ.Append("<product>hotel</product>");
             hotelBookingRQ.Append("<request command='confirmbooking'>");
             hotelBookingRQ.Append("<bookingDetails>");
-            hotelBookingRQ.Append("<fromDate>" + BookRequest.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>" + "");
-            hotelBookingRQ.Append("<toDate>" + BookRequest.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>" + "");
-            hotelBookingRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>" + "");
+            hotelBookingRQ.Append("<fromDate>" + BookRequest.StayDateRange.Start.ToString("yyyy-MM-dd") + "</fromDate>");
+            hotelBookingRQ.Append("<toDate>" + BookRequest.StayDateRange.End.ToString("yyyy-MM-dd") + "</toDate>");
+            hotelBookingRQ.Append("<currency>" + this.CurrencyCode("GBP").ToString() + "</currency>");
             hotelBookingRQ.Append("<productId>" + SecurityElement.Escape(BookRequest.Accommodation.RoomTypeCode.Split('|')[BookRequest.Accommodation.RoomTypeCode.Split('|').Length - 3]) + "</productId>");
-            int index = 0;
             string extraInfo = string.Empty;
             hotelBookingRQ.Append("<rooms no='" + BookRequest.Rooms.Count() + "'>");
             for (int count = 0; count <= BookRequest.Rooms.Length - 1; count++)
@@ -2091,7 +2077,6 @@ namespace HotelSources
                 hotelBookingRQ.Append("</specialRequests>");
                 hotelBookingRQ.Append("<beddingPreference>0</beddingPreference>");
                 hotelBookingRQ.Append("</room>");
-                index++;
             }
 
             hotelBookingRQ.Append("</rooms>");
@@ -2130,7 +2115,7 @@ namespace HotelSources
                             // CancelBookingRQRS splits on the same separator.
                             response.SupplierRef += !string.IsNullOrEmpty(response.SupplierRef) ? "|" + bookdetail.BookingCode : bookdetail.BookingCode;
                         }
-                        status = bookingRes.SelectSingleNode("result/successful").InnerText == "TRUE" ? true : false;
+                        status = bookingRes.SelectSingleNode("result/successful").InnerText == "TRUE";
                         // Anything other than "TRUE" is reported as "OnRequest"; status is true
                         // only for "TRUE".
                         response.Status = bookingRes.SelectSingleNode("result/successful").InnerText == "TRUE" ? "Success" : "OnRequest";
@@ -2170,7 +2155,7 @@ namespace HotelSources
                 if (getCredentials(CancelRequest.AgentSupplierMapping))
                 {
                     var SupplierRefList = CancelRequest.SupplierRef;
-                    foreach (var SupplierRef in SupplierRefList.ToString().Split('|'))
+                    foreach (var SupplierRef in SupplierRefList.Split('|'))
                     {
                         // Resets to the query step for each reference, because CancelId "1" from
                         // the previous reference would otherwise send confirm=yes straight away.
@@ -2317,7 +2302,7 @@ namespace HotelSources
                         sr = new StreamReader(rs.GetResponseStream());
                     // Only this exact declaration text is removed, so callers can load or embed
                     // the body as a fragment.
-                    pSearchRS = sr.ReadToEnd().ToString().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
+                    pSearchRS = sr.ReadToEnd().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
                     if (pSearchRS.Contains("<successful>FALSE</successful>"))
                         return false;
                 }
@@ -2355,7 +2340,7 @@ namespace HotelSources
                         sr = new StreamReader(new GZipStream(rs.GetResponseStream(), CompressionMode.Decompress));
                     else
                         sr = new StreamReader(rs.GetResponseStream());
-                    return sr.ReadToEnd().ToString().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
+                    return sr.ReadToEnd().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
                 }
             }
             catch (Exception )
