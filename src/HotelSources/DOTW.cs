@@ -320,27 +320,27 @@ namespace HotelSources
         private string GetSearchRQ(string CityCode = "")
         {
             Request searchReqObj = _searchRequest.Request;
-            string arrRateBasisID = string.Empty;
+            string hotelIdList = string.Empty;
             // Leading and trailing commas are trimmed so that the split below yields no empty
             // first or last entry. Empty entries inside the list are skipped in the loop further
             // down.
             if (!string.IsNullOrEmpty(searchReqObj.HotelCity.DOTWHC))
-                arrRateBasisID = searchReqObj.HotelCity.DOTWHC.Trim().TrimStart(',').TrimEnd(',');
+                hotelIdList = searchReqObj.HotelCity.DOTWHC.Trim().TrimStart(',').TrimEnd(',');
 
-            string sha1Pass;
+            string md5Password;
             // The password is sent as the lowercase hexadecimal MD5 digest of its UTF-8 bytes: 16
             // bytes rendered as 32 hex characters with the dashes removed.
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             StringBuilder hotelRQ = new StringBuilder();
             hotelRQ.Append("<?xml version='1.0' encoding='UTF-8'?>");
             hotelRQ.Append("<customer>");
             hotelRQ.Append("<username>" + _userName + "</username>");
-            hotelRQ.Append("<password>" + sha1Pass + "</password>");
+            hotelRQ.Append("<password>" + md5Password + "</password>");
             hotelRQ.Append("<id>" + _ClientId + "</id>");
             hotelRQ.Append("<source>1</source>");
             hotelRQ.Append("<product>hotel</product>");
@@ -388,7 +388,7 @@ namespace HotelSources
             hotelRQ.Append("</bookingDetails>");
             hotelRQ.Append("<return>");
             hotelRQ.Append("<filters xmlns:a=\"http://us.dotwconnect.com/xsd/atomicCondition\" xmlns:c=\"http://us.dotwconnect.com/xsd/complexCondition\">");
-            if (!string.IsNullOrEmpty(arrRateBasisID))
+            if (!string.IsNullOrEmpty(hotelIdList))
             {
                 hotelRQ.Append("<c:condition>");
                 hotelRQ.Append("<a:condition>");
@@ -397,10 +397,10 @@ namespace HotelSources
                 hotelRQ.Append("<fieldValues>");
                 // Each non-empty id becomes its own <fieldValue> inside a single equals condition
                 // on hotelId.
-                for (int count = 0; count < arrRateBasisID.Split(',').Length; count++)
+                for (int count = 0; count < hotelIdList.Split(',').Length; count++)
                 {
-                    if (!string.IsNullOrEmpty(arrRateBasisID.Split(',')[count]))
-                        hotelRQ.Append("<fieldValue>" + arrRateBasisID.Split(',')[count] + "</fieldValue>");
+                    if (!string.IsNullOrEmpty(hotelIdList.Split(',')[count]))
+                        hotelRQ.Append("<fieldValue>" + hotelIdList.Split(',')[count] + "</fieldValue>");
                 }
                 hotelRQ.Append("</fieldValues>");
                 hotelRQ.Append("</a:condition>");
@@ -422,22 +422,22 @@ namespace HotelSources
         private string GetSearchRQV2()
         {
             Request searchReqObj = _searchRequest.Request;
-            string arrRateBasisID = string.Empty;
+            string hotelIdList = string.Empty;
             if (!string.IsNullOrEmpty(searchReqObj.HotelCity.DOTWHC))
-                arrRateBasisID = searchReqObj.HotelCity.DOTWHC.Trim().TrimStart(',').TrimEnd(',');
+                hotelIdList = searchReqObj.HotelCity.DOTWHC.Trim().TrimStart(',').TrimEnd(',');
 
-            string sha1Pass;
+            string md5Password;
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             StringBuilder hotelRQ = new StringBuilder();
             hotelRQ.Append("<?xml version='1.0' encoding='UTF-8'?>");
             hotelRQ.Append("<customer>");
             hotelRQ.Append("<username>" + _userName + "</username>");
-            hotelRQ.Append("<password>" + sha1Pass + "</password>");
+            hotelRQ.Append("<password>" + md5Password + "</password>");
             hotelRQ.Append("<id>" + _ClientId + "</id>");
             hotelRQ.Append("<source>1</source>");
             hotelRQ.Append("<product>hotel</product>");
@@ -472,17 +472,17 @@ namespace HotelSources
             hotelRQ.Append("</bookingDetails>");
             hotelRQ.Append("<return>");
             hotelRQ.Append("<filters xmlns:a=\"http://us.dotwconnect.com/xsd/atomicCondition\" xmlns:c=\"http://us.dotwconnect.com/xsd/complexCondition\">");
-            if (!string.IsNullOrEmpty(arrRateBasisID))
+            if (!string.IsNullOrEmpty(hotelIdList))
             {
                 hotelRQ.Append("<c:condition>");
                 hotelRQ.Append("<a:condition>");
                 hotelRQ.Append("<fieldName>hotelId</fieldName>");
                 hotelRQ.Append("<fieldTest>equals</fieldTest>");
                 hotelRQ.Append("<fieldValues>");
-                for (int count = 0; count < arrRateBasisID.Split(',').Length; count++)
+                for (int count = 0; count < hotelIdList.Split(',').Length; count++)
                 {
-                    if (!string.IsNullOrEmpty(arrRateBasisID.Split(',')[count]))
-                        hotelRQ.Append("<fieldValue>" + arrRateBasisID.Split(',')[count] + "</fieldValue>");
+                    if (!string.IsNullOrEmpty(hotelIdList.Split(',')[count]))
+                        hotelRQ.Append("<fieldValue>" + hotelIdList.Split(',')[count] + "</fieldValue>");
                 }
                 hotelRQ.Append("</fieldValues>");
                 hotelRQ.Append("</a:condition>");
@@ -662,7 +662,7 @@ namespace HotelSources
                             string mealtype = string.Empty, RoomMealtype = string.Empty;
                             // Holds one first-cancellation date per requested room. The earliest
                             // of them drives the summary cancellation policy.
-                            DateTime[] Cancelpolicy = new DateTime[_searchRequest.Request.Rooms.Count()];
+                            DateTime[] firstCancelDates = new DateTime[_searchRequest.Request.Rooms.Count()];
                             for (int i = 0; i <= _searchRequest.Request.Rooms.Count() - 1; i++)
                             {
                                 hotelPrice = 0;
@@ -695,23 +695,23 @@ namespace HotelSources
                                             {
                                                 hotelStay.BasicPropertyInfo.Meals += (!string.IsNullOrEmpty(hotelStay.BasicPropertyInfo.Meals) ? "," : "") + mealtype;
                                             }
-                                            string totalSellingNode = string.Empty;
+                                            string totalSelling = string.Empty;
                                             // The selling price is the larger of
                                             // totalMinimumSelling and total. Example: total 90.00
                                             // with totalMinimumSelling 100.00 sells at 100.00;
                                             // total 110.00 with 100.00 sells at 110.00.
                                             if (boardNode.SelectSingleNode("totalMinimumSelling") != null && Convert.ToDecimal(boardNode.SelectSingleNode("totalMinimumSelling").InnerText) > Convert.ToDecimal(boardNode.SelectSingleNode("total").InnerText))
-                                                totalSellingNode = boardNode.SelectSingleNode("totalMinimumSelling").InnerText;
+                                                totalSelling = boardNode.SelectSingleNode("totalMinimumSelling").InnerText;
                                             else
-                                                totalSellingNode = boardNode.SelectSingleNode("total").InnerText;
+                                                totalSelling = boardNode.SelectSingleNode("total").InnerText;
 
                                             // Keeps the cheapest eligible rate for this room,
                                             // together with its meal type and its first
                                             // cancellation rule.
-                                            if (hotelPrice == 0 || hotelPrice > Convert.ToDecimal(totalSellingNode))
+                                            if (hotelPrice == 0 || hotelPrice > Convert.ToDecimal(totalSelling))
                                             {
                                                 RoomMealtype = MapHotelBoardBasis.GetMappedBoardBasis(getMealType(boardNode.Attributes["id"].InnerText));
-                                                hotelPrice = Math.Round(Convert.ToDecimal(totalSellingNode), 2);
+                                                hotelPrice = Math.Round(Convert.ToDecimal(totalSelling), 2);
                                                 XmlNodeList boardcancelpolicy = boardNode.SelectNodes("cancellationRules/rule");
                                                 if (boardcancelpolicy != null && boardcancelpolicy.Count > 0)
                                                 {
@@ -719,11 +719,11 @@ namespace HotelSources
                                                     // then its toDate, and the current time when the
                                                     // rule has neither.
                                                     if (boardcancelpolicy[0]["fromDate"] != null)
-                                                        Cancelpolicy[i] = Convert.ToDateTime(boardcancelpolicy[0]["fromDate"] != null ? boardcancelpolicy[0]["fromDate"].InnerText : DateTime.Now.ToString());
+                                                        firstCancelDates[i] = Convert.ToDateTime(boardcancelpolicy[0]["fromDate"] != null ? boardcancelpolicy[0]["fromDate"].InnerText : DateTime.Now.ToString());
                                                     else if (boardcancelpolicy[0]["fromDate"] == null && boardcancelpolicy[0]["toDate"] != null)
-                                                        Cancelpolicy[i] = Convert.ToDateTime(boardcancelpolicy[0]["toDate"] != null ? boardcancelpolicy[0]["toDate"].InnerText : DateTime.Now.ToString());
+                                                        firstCancelDates[i] = Convert.ToDateTime(boardcancelpolicy[0]["toDate"] != null ? boardcancelpolicy[0]["toDate"].InnerText : DateTime.Now.ToString());
                                                     else
-                                                        Cancelpolicy[i] = DateTime.Now;
+                                                        firstCancelDates[i] = DateTime.Now;
                                                 }
                                             }
                                         }
@@ -752,7 +752,7 @@ namespace HotelSources
                                 hotelStay.TotalAmount = Math.Round(totalprice * ConversionRate, 2);
                                 // The summary policy starts from the earliest first-rule date
                                 // across rooms and is offset by the agent's prepayment deadline.
-                                hotelStay.BasicPropertyInfo.CnxPolicy = CancelPolicy.getCnxPolicy(Cancelpolicy.Min(d => d), _searchRequest.Agent.PrePaymentDeadline);
+                                hotelStay.BasicPropertyInfo.CnxPolicy = CancelPolicy.getCnxPolicy(firstCancelDates.Min(d => d), _searchRequest.Agent.PrePaymentDeadline);
                                 ParseCount = ParseCount + 1;
                                 response.HotelStays.Add(hotelStay);
                             }
@@ -826,18 +826,18 @@ namespace HotelSources
         /// <returns></returns>
         private string GetPriceRQ(string HotelId)
         {
-            string sha1Pass;
+            string md5Password;
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             StringBuilder hotelPriceRQ = new StringBuilder();
             hotelPriceRQ.Append("<?xml version='1.0' encoding='UTF-8'?>");
             hotelPriceRQ.Append("<customer>");
             hotelPriceRQ.Append("<username>" + _userName + "</username>");
-            hotelPriceRQ.Append("<password>" + sha1Pass + "</password>");
+            hotelPriceRQ.Append("<password>" + md5Password + "</password>");
             hotelPriceRQ.Append("<id>" + _ClientId + "</id>");
             hotelPriceRQ.Append("<source>1</source>");
             hotelPriceRQ.Append("<product>hotel</product>");
@@ -933,14 +933,14 @@ namespace HotelSources
 
                             if (string.IsNullOrEmpty(roomDetails.HotelName))
                             {
-                                var hotelDataTble = new DataSet();
+                                var hotelDataSet = new DataSet();
                                 // The data set created just above is always empty, so this branch
                                 // always loads the fallback list.
-                                if (!(hotelDataTble != null && hotelDataTble.Tables.Count != 0 && hotelDataTble.Tables[0].Rows.Count > 0))
+                                if (!(hotelDataSet != null && hotelDataSet.Tables.Count != 0 && hotelDataSet.Tables[0].Rows.Count > 0))
                                 {
                                     _staticData = new HotelStaticData();
                                     _staticData.HotelSource = HotelSource.DOTW;
-                                    hotelDataTble = _staticData.GetTempHotelList();
+                                    hotelDataSet = _staticData.GetTempHotelList();
                                 }
 
                                 try
@@ -948,7 +948,7 @@ namespace HotelSources
                                     // Indexing [0] on the Select result throws when no row
                                     // matches. The catch logs it, and the hotel is then dropped by
                                     // the empty-name check below.
-                                    DataRow row = hotelDataTble.Tables[0].Select("HotelCode='" + arrHotelId[1] + "'")[0];
+                                    DataRow row = hotelDataSet.Tables[0].Select("HotelCode='" + arrHotelId[1] + "'")[0];
                                     if (row != null)
                                     {
                                         roomDetails.HotelName = Convert.ToString(row["HotelName"]);
@@ -1222,8 +1222,8 @@ namespace HotelSources
                     #region Validating Bulk Of Rooms
                     // A combination is kept only when every room has the same room name, board
                     // description and deadline flag.
-                    bool TestBedTypeCount = IsSameRoomCombination(TotalRoomList);
-                    if (!TestBedTypeCount)
+                    bool sameRoomCombination = IsSameRoomCombination(TotalRoomList);
+                    if (!sameRoomCombination)
                     {
                         continue;
                     }
@@ -1407,14 +1407,14 @@ namespace HotelSources
                             {
                                 if (cancelPolicylatest[i].End.AddDays(1) <= cancelPolicylatest[i + 1].Start)
                                 {
-                                    var cancelPolicylatest1 = new CancelPenaltyType();
-                                    cancelPolicylatest1.Start = cancelPolicylatest[i].End.Date.AddDays(1);
-                                    cancelPolicylatest1.End = cancelPolicylatest[i + 1].Start.Date.AddDays(-1);
+                                    var gapPolicy = new CancelPenaltyType();
+                                    gapPolicy.Start = cancelPolicylatest[i].End.Date.AddDays(1);
+                                    gapPolicy.End = cancelPolicylatest[i + 1].Start.Date.AddDays(-1);
                                     var amountpercentnew = new AmountPercentType();
                                     amountpercentnew.Amount = cancelPolicylatest[i + 1].AmountPercent.Amount;
                                     amountpercentnew.BasisType = AmountPercentTypeBasisType.FlatValue;
-                                    cancelPolicylatest1.AmountPercent = amountpercentnew;
-                                    cancelPolicylatest.Add(cancelPolicylatest1);
+                                    gapPolicy.AmountPercent = amountpercentnew;
+                                    cancelPolicylatest.Add(gapPolicy);
                                     cancelPolicylatest = cancelPolicylatest.OrderBy(o => o.Start).ToList();
                                     restartMatch = true;
                                     break;
@@ -1484,10 +1484,10 @@ namespace HotelSources
                     else
                         CancelPolicy.getDefaultCancelPolicy(ref finalCancelPolicies, _searchRequest.Request.StayDateRange.End);
 
-                    var ab = finalCancelPolicies.CancelPenalties.Where(x => x.AmountPercent != null).ToList();
+                    var pricedPenalties = finalCancelPolicies.CancelPenalties.Where(x => x.AmountPercent != null).ToList();
                     // Every remaining penalty is then set to the full converted total as a flat
                     // amount, whatever the merged amount was.
-                    ab.ForEach(x =>
+                    pricedPenalties.ForEach(x =>
                     {
                         x.AmountPercent.Amount = roomtype.TotalPrice;
                         x.AmountPercent.Percent = 0;
@@ -1593,17 +1593,17 @@ namespace HotelSources
         /// <returns></returns>
         private string CheckRatesRQ(CheckRatesRQ CheckRequest)
         {
-            string sha1Pass;
+            string md5Password;
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             StringBuilder checkRatesRQ = new StringBuilder();
             checkRatesRQ.Append("<customer>");
             checkRatesRQ.Append("<username>" + _userName + "</username>");
-            checkRatesRQ.Append("<password>" + sha1Pass + "</password>");
+            checkRatesRQ.Append("<password>" + md5Password + "</password>");
             checkRatesRQ.Append("<id>" + _ClientId + "</id>");
             checkRatesRQ.Append("<source>1</source>");
             checkRatesRQ.Append("<product>hotel</product>");
@@ -1828,11 +1828,11 @@ namespace HotelSources
         /// <returns></returns>
         private string BookingItineraryRQ(CheckRatesRQ CheckRequest)
         {
-            string sha1Pass;
+            string md5Password;
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             XmlDocument hotelBookingRes = new XmlDocument();
@@ -1840,7 +1840,7 @@ namespace HotelSources
             StringBuilder bookItinerary = new StringBuilder();
             bookItinerary.Append("<customer>");
             bookItinerary.Append("<username>" + _userName + "</username>");
-            bookItinerary.Append("<password>" + sha1Pass + "</password>");
+            bookItinerary.Append("<password>" + md5Password + "</password>");
             bookItinerary.Append("<id>" + _ClientId + "</id>");
             bookItinerary.Append("<source>1</source>");
             bookItinerary.Append("<request command='bookitinerary'>");
@@ -1861,11 +1861,11 @@ namespace HotelSources
         /// <returns></returns>
         private string BookingConfirm(HotelBookingEngine.HotelBookRQ BookRequest)
         {
-            string sha1Pass;
+            string md5Password;
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             XmlDocument hotelBookingRes = new XmlDocument();
@@ -1875,7 +1875,7 @@ namespace HotelSources
             StringBuilder bookItinerary = new StringBuilder();
             bookItinerary.Append("<customer>");
             bookItinerary.Append("<username>" + _userName + "</username>");
-            bookItinerary.Append("<password>" + sha1Pass + "</password>");
+            bookItinerary.Append("<password>" + md5Password + "</password>");
             bookItinerary.Append("<id>" + _ClientId + "</id>");
             bookItinerary.Append("<source>1</source>");
             bookItinerary.Append("<request command='bookitinerary'>");
@@ -1970,17 +1970,17 @@ namespace HotelSources
         /// <returns></returns>
         private string GetBookingRQ(HotelBookingEngine.HotelBookRQ BookRequest)
         {
-            string sha1Pass;
+            string md5Password;
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
 
             StringBuilder hotelBookingRQ = new StringBuilder();
             hotelBookingRQ.Append("<customer>");
             hotelBookingRQ.Append("<username>" + _userName + "</username>");
-            hotelBookingRQ.Append("<password>" + sha1Pass + "</password>");
+            hotelBookingRQ.Append("<password>" + md5Password + "</password>");
             hotelBookingRQ.Append("<id>" + _ClientId + "</id>");
             hotelBookingRQ.Append("<source>1</source>");
             hotelBookingRQ.Append("<product>hotel</product>");
@@ -2230,17 +2230,17 @@ namespace HotelSources
         /// </summary>
         public string CancelRQ(HotelCancelRQRS CancelRequest)
         {
-            string sha1Pass;
+            string md5Password;
             #region request
             using (MD5 md5Hash = MD5.Create())
             {
-                byte[] Password = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
-                sha1Pass = BitConverter.ToString(Password).Replace("-", "").ToLower();
+                byte[] passwordHash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(_password));
+                md5Password = BitConverter.ToString(passwordHash).Replace("-", "").ToLower();
             }
             StringBuilder hotelCancelRQ = new StringBuilder();
             hotelCancelRQ.Append("<customer>");
             hotelCancelRQ.Append("<username>" + _userName + "</username>");
-            hotelCancelRQ.Append("<password>" + sha1Pass + "</password>");
+            hotelCancelRQ.Append("<password>" + md5Password + "</password>");
             hotelCancelRQ.Append("<id>" + _ClientId + "</id>");
             hotelCancelRQ.Append("<source>1</source>");
             hotelCancelRQ.Append("<request command='cancelbooking'>");
@@ -2276,7 +2276,7 @@ namespace HotelSources
         /// Method of fetching response
         /// </summary>
         /// <returns></returns>
-        private bool GetSupplierRS(string pRequest, ref string pSearchRS)
+        private bool GetSupplierRS(string pRequest, ref string pResponse)
         {
             try
             {                                
@@ -2302,14 +2302,14 @@ namespace HotelSources
                         sr = new StreamReader(rs.GetResponseStream());
                     // Only this exact declaration text is removed, so callers can load or embed
                     // the body as a fragment.
-                    pSearchRS = sr.ReadToEnd().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
-                    if (pSearchRS.Contains("<successful>FALSE</successful>"))
+                    pResponse = sr.ReadToEnd().Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
+                    if (pResponse.Contains("<successful>FALSE</successful>"))
                         return false;
                 }
             }
             catch (Exception ex)
             {
-                pSearchRS = Core.Audit.SerializeError(ex.Message, traceid);
+                pResponse = Core.Audit.SerializeError(ex.Message, traceid);
                 return false;
             }
             return true;
