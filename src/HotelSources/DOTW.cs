@@ -184,7 +184,6 @@ namespace HotelSources
                                     }
                                     
                                     List<Task> tasks = new List<Task>();
-                                    ///-Initialize variable
                                     int batchCount = 0;
                                     StringBuilder sbSearchRQ = new StringBuilder();
                                     if (hotelIds != null)
@@ -201,7 +200,6 @@ namespace HotelSources
                                             // batch before the XML is built. After the loop,
                                             // DOTWHC holds only the last batch.
                                             _searchRequest.Request.HotelCity.DOTWHC = string.Join(",", batchHotels);
-                                            //- Call GetSearchRQV2
                                             string _searchRQ = GetSearchRQV2();
                                             sbSearchRQ.Append(_searchRQ);
                                             // The string-returning overload of GetSupplierRS is
