@@ -717,9 +717,9 @@ namespace HotelSources
                                                     // then its toDate, and the current time when the
                                                     // rule has neither.
                                                     if (boardcancelpolicy[0]["fromDate"] != null)
-                                                        firstCancelDates[i] = Convert.ToDateTime(boardcancelpolicy[0]["fromDate"] != null ? boardcancelpolicy[0]["fromDate"].InnerText : DateTime.Now.ToString());
+                                                        firstCancelDates[i] = Convert.ToDateTime(boardcancelpolicy[0]["fromDate"].InnerText);
                                                     else if (boardcancelpolicy[0]["fromDate"] == null && boardcancelpolicy[0]["toDate"] != null)
-                                                        firstCancelDates[i] = Convert.ToDateTime(boardcancelpolicy[0]["toDate"] != null ? boardcancelpolicy[0]["toDate"].InnerText : DateTime.Now.ToString());
+                                                        firstCancelDates[i] = Convert.ToDateTime(boardcancelpolicy[0]["toDate"].InnerText);
                                                     else
                                                         firstCancelDates[i] = DateTime.Now;
                                                 }
